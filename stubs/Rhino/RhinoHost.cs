@@ -16,11 +16,16 @@ namespace RhinoStandIn
 {
     public class RhinoHost
     {
-        // Rhino creates a plug-in once, as it loads it, and asks it for its file types.
-        private static readonly FileImportPlugIn m_plugin = new ImportDstPlugIn();
-        private static readonly FileTypeList m_file_types = m_plugin.HostAddFileTypes(new FileReadOptions());
-
+        private static readonly FileImportPlugIn m_plugin;
+        private static readonly FileTypeList m_file_types;
         private readonly RhinoDoc m_doc;
+
+        // Rhino creates a plug-in once, as it loads it, and asks it for its file types.
+        static RhinoHost()
+        {
+            m_plugin = new ImportDstPlugIn();
+            m_file_types = m_plugin.HostAddFileTypes(new FileReadOptions());
+        }
 
         public RhinoHost(bool headless)
         {
