@@ -35,28 +35,18 @@ namespace Eto.Forms
 
 namespace Eto.Drawing
 {
+    // layout values: a console form has no use for them
     public struct Padding
     {
         public Padding(int all)
         {
-            Left = Top = Right = Bottom = all;
         }
-
-        public int Left { get; }
-        public int Top { get; }
-        public int Right { get; }
-        public int Bottom { get; }
     }
 
     public struct Size
     {
         public Size(int width, int height)
         {
-            Width = width;
-            Height = height;
         }
-
-        public int Width { get; }
-        public int Height { get; }
     }
 }

@@ -5,30 +5,25 @@ using Rhino.Geometry;
 
 namespace Rhino.Geometry
 {
+    // the plug-in makes one in a method that nothing calls, and reads none
     public struct Point2d
     {
         public Point2d(double x, double y)
         {
-            X = x;
-            Y = y;
         }
-
-        public double X { get; }
-        public double Y { get; }
     }
 
+    // the plug-in's points all lie in the plane z = 0: z is not kept
     public struct Point3d
     {
         public Point3d(double x, double y, double z)
         {
             X = x;
             Y = y;
-            Z = z;
         }
 
         public double X { get; }
         public double Y { get; }
-        public double Z { get; }
     }
 
     public class Polyline : List<Point3d>

@@ -55,11 +55,10 @@ namespace Rhino.Input.Custom
             m_toggles.Clear();
         }
 
-        public int AddOptionToggle(string englishName, ref OptionToggle toggleValue)
+        public void AddOptionToggle(string englishName, ref OptionToggle toggleValue)
         {
             m_names.Add(englishName);
             m_toggles.Add(toggleValue);
-            return m_names.Count;
         }
 
         public GetResult Get()

@@ -46,12 +46,11 @@ namespace Rhino.PlugIns
         internal readonly List<string[]> m_extensions = new List<string[]>();
         internal readonly List<bool> m_show_options_button = new List<bool>();
 
-        public int AddFileType(string description, string extension1, string extension2, bool showOptionsButton)
+        public void AddFileType(string description, string extension1, string extension2, bool showOptionsButton)
         {
             m_descriptions.Add(description);
             m_extensions.Add(new string[] { extension1, extension2 });
             m_show_options_button.Add(showOptionsButton);
-            return m_descriptions.Count - 1;
         }
     }
 }
