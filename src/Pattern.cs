@@ -590,7 +590,7 @@ namespace Import_DST
 
             for (int i = 0; i < 512; i++)
             {
-                data[i] = f.ReadChar();
+                data[i] = (char)f.ReadByte();
             }
 
             /* locate variables */
@@ -836,6 +836,10 @@ namespace Import_DST
                 ++objects_added;
               }
               p_line.Clear();
+              if (StitchType.Normal == m_stitchlist[i].Flags || (bIncludeJumps && StitchType.Jump == m_stitchlist[i].Flags))
+              {
+                p_line.Add(GetPatternPoint(i)); // the first point of the new run
+              }
               stitch_change = false;
             }
             last_flags = m_stitchlist[i].Flags;

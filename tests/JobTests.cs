@@ -9,18 +9,18 @@ namespace Import_DST.Tests
     [Collection("Rhino")]
     public class JobTests
     {
-        // normal stitches, a colour change, normal stitches, two jumps, normal stitches, the end
-        static readonly string m_dst = Session.Dst("LA:jobs",
+        // a label with an accent; normal stitches, a colour change, normal stitches, two jumps, normal stitches, the end
+        static readonly string m_dst = Session.Dst("LA:Café",
             0x00, 0x00, 0x03, 0x01, 0x00, 0x03, 0x01, 0x00, 0x03, 0x01, 0x00, 0x03, 0x01, 0x00, 0x03,
             0x00, 0x00, 0xc3, 0x80, 0x00, 0x03, 0x80, 0x00, 0x03, 0x65, 0x40, 0x83, 0x65, 0x40, 0x83,
             0x80, 0x00, 0x03, 0x80, 0x00, 0x03, 0x80, 0x00, 0x03, 0x00, 0x00, 0xf3);
 
         static readonly string[] m_with_jumps =
         {
-            "0,0,0: (0.1, 0) (0.2, 0) (0.3, 0) (0.4, 0)",
-            "255,0,0: (0.4, 0.2) (1.4, 0.7)",
-            "255,0,0: (2.4, 1.2) (2.4, 1.3)",
-            "255,0,0: (2.4, 1.4) (2.4, 1.5)"
+            "0,0,0: (0, 0) (0.1, 0) (0.2, 0) (0.3, 0) (0.4, 0)",
+            "255,0,0: (0.4, 0.1) (0.4, 0.2) (1.4, 0.7)",
+            "255,0,0: (1.4, 0.7) (2.4, 1.2) (2.4, 1.3)",
+            "255,0,0: (2.4, 1.3) (2.4, 1.4) (2.4, 1.5)"
         };
 
         readonly RhinoHost m_rhino = new RhinoHost(false);
@@ -43,9 +43,10 @@ namespace Import_DST.Tests
         {
             string output = Session.Start("Import\n" + m_dst + "\n");
 
-            Assert.EndsWith(": 2 objects\n"
-                + "  4 points, colour 0,0,0, from (0.1, 0) to (0.4, 0)\n"
-                + "  2 points, colour 255,0,0, from (2.4, 1.4) to (2.4, 1.5)\n", output);
+            Assert.EndsWith(": 3 objects\n"
+                + "  5 points, colour 0,0,0, from (0, 0) to (0.4, 0)\n"
+                + "  2 points, colour 255,0,0, from (0.4, 0.1) to (0.4, 0.2)\n"
+                + "  3 points, colour 255,0,0, from (2.4, 1.3) to (2.4, 1.5)\n", output);
         }
 
         [Fact]
@@ -71,10 +72,10 @@ namespace Import_DST.Tests
 
             Assert.Equal(new List<string>
             {
-                "0,0,0: (1, 0) (2, 0) (4, 2)",
-                "0,0,0: (6, 4) (6, 4)",
-                "0,0,0: (5, 4) (4, 4)",
-                "255,0,0: (4, 4.5) (4, 5)"
+                "0,0,0: (0, 0) (1, 0) (2, 0) (4, 2)",
+                "0,0,0: (4, 2) (6, 4) (6, 4)",
+                "0,0,0: (6, 4) (5, 4) (4, 4)",
+                "255,0,0: (4, 4) (4, 4.5) (4, 5)"
             }, Session.Curves(m_rhino.Doc));
         }
 

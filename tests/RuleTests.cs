@@ -29,7 +29,7 @@ namespace Import_DST.Tests
 
             Assert.Equal(new List<string>
             {
-                "0,0,0: (0.1, 0) (0, 0) (0.9, 0) (0, 0) (0.3, 0) (0, 0) (2.7, 0) (0, 0) (8.1, 0) (0, 0)"
+                "0,0,0: (0, 0) (0.1, 0) (0, 0) (0.9, 0) (0, 0) (0.3, 0) (0, 0) (2.7, 0) (0, 0) (8.1, 0) (0, 0)"
                     + " (0, 0.1) (0, 0) (0, 0.9) (0, 0) (0, 0.3) (0, 0) (0, 2.7) (0, 0) (0, 8.1) (0, 0)"
             }, Session.Curves(m_rhino.Doc));
         }
@@ -42,7 +42,7 @@ namespace Import_DST.Tests
 
             Session.Run(m_rhino, "Import\n" + dst + "\n");
 
-            Assert.Equal(new List<string> { "0,0,0: (0.1, 0) (0.2, 0)", "0,0,0: (0.4, 0) (0.5, 0)" }, Session.Curves(m_rhino.Doc));
+            Assert.Equal(new List<string> { "0,0,0: (0, 0) (0.1, 0) (0.2, 0)", "0,0,0: (0.3, 0) (0.4, 0) (0.5, 0)" }, Session.Curves(m_rhino.Doc));
         }
 
         [Fact]
@@ -57,9 +57,9 @@ namespace Import_DST.Tests
 
             Assert.Equal(new List<string>
             {
-                "0,0,255: (0.1, 0) (0.2, 0)",
-                "255,0,0: (0.3, 0) (0.4, 0)",
-                "0,255,0: (0.5, 0) (0.6, 0)"
+                "0,0,255: (0, 0) (0.1, 0) (0.2, 0)",
+                "255,0,0: (0.2, 0) (0.3, 0) (0.4, 0)",
+                "0,255,0: (0.4, 0) (0.5, 0) (0.6, 0)"
             }, Session.Curves(m_rhino.Doc));
         }
 

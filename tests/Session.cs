@@ -57,7 +57,7 @@ namespace Import_DST.Tests
             var bytes = new List<byte>();
             foreach (string line in header.Split('\n', StringSplitOptions.RemoveEmptyEntries))
             {
-                bytes.AddRange(System.Text.Encoding.ASCII.GetBytes(line + "\r"));
+                bytes.AddRange(System.Text.Encoding.Latin1.GetBytes(line + "\r"));
             }
             while (bytes.Count < 512)
             {
