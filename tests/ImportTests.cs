@@ -5,9 +5,9 @@ using Xunit;
 
 namespace Import_DST.Tests
 {
-    // One test a job of JOBS.md, each through the stand-in Rhino as a user drives it.
+    // The imports, each through the stand-in Rhino as a user drives it.
     [Collection("Rhino")]
-    public class JobTests
+    public class ImportTests
     {
         // a label with an accent; normal stitches, a colour change, normal stitches, two jumps, normal stitches, the end
         static readonly string m_dst = Session.Dst("LA:Café",
@@ -25,7 +25,7 @@ namespace Import_DST.Tests
 
         readonly RhinoHost m_rhino = new RhinoHost(false);
 
-        public JobTests()
+        public ImportTests()
         {
             Session.DefaultSettings();
         }
