@@ -17,12 +17,12 @@ namespace Import_DST
         public double X { get { return m_dx; } }
         public double Y { get { return m_dy; } }
 
-        private double A()
+        private double Angle()
         {
             return Math.Atan2(m_dy, m_dx) * 180 / Math.PI;
         }
 
-        private double L()
+        private double Length()
         {
             return Math.Sqrt(m_dx * m_dx + m_dy * m_dy);
         }

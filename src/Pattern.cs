@@ -778,17 +778,17 @@ namespace Import_DST
 
           Polyline p_line = new Polyline();
 
-          ObjectAttributes attrib = new ObjectAttributes();
-          attrib.ColorSource = ObjectColorSource.ColorFromObject;
-          attrib.LinetypeSource = ObjectLinetypeSource.LinetypeFromObject;
-          attrib.LinetypeIndex = doc.Linetypes.Find("Continuous");
-          attrib.ObjectColor = this.m_colorlist[0].Rgb;
+          ObjectAttributes jump_attrib = new ObjectAttributes();
+          jump_attrib.ColorSource = ObjectColorSource.ColorFromObject;
+          jump_attrib.LinetypeSource = ObjectLinetypeSource.LinetypeFromObject;
+          jump_attrib.LinetypeIndex = doc.Linetypes.Find("Continuous");
+          jump_attrib.ObjectColor = this.m_colorlist[0].Rgb;
 
-          ObjectAttributes attrib2 = new ObjectAttributes();
-          attrib2.ColorSource = ObjectColorSource.ColorFromObject;
-          attrib2.LinetypeSource = ObjectLinetypeSource.LinetypeFromObject;
-          attrib2.LinetypeIndex = doc.Linetypes.Find("Continuous");
-          attrib2.ObjectColor = this.m_colorlist[0].Rgb;
+          ObjectAttributes stitch_attrib = new ObjectAttributes();
+          stitch_attrib.ColorSource = ObjectColorSource.ColorFromObject;
+          stitch_attrib.LinetypeSource = ObjectLinetypeSource.LinetypeFromObject;
+          stitch_attrib.LinetypeIndex = doc.Linetypes.Find("Continuous");
+          stitch_attrib.ObjectColor = this.m_colorlist[0].Rgb;
 
           bool stitch_change = false;
           var last_flags=StitchType.Unknown;
@@ -803,9 +803,9 @@ namespace Import_DST
               case StitchType.Jump:
                 if (bIncludeJumps)
                 {
-                  if (!ColorsMatch(attrib.ObjectColor, m_colorlist[m_stitchlist[i].Color].Rgb))
+                  if (!ColorsMatch(jump_attrib.ObjectColor, m_colorlist[m_stitchlist[i].Color].Rgb))
                   {
-                    attrib.ObjectColor = m_colorlist[m_stitchlist[i].Color].Rgb;
+                    jump_attrib.ObjectColor = m_colorlist[m_stitchlist[i].Color].Rgb;
                   }
                   p_line.Add(GetPatternPoint(i));
                 }
@@ -815,9 +815,9 @@ namespace Import_DST
                 }
                 break;
               case StitchType.Normal:
-                if (!ColorsMatch(attrib2.ObjectColor, m_colorlist[m_stitchlist[i].Color].Rgb))
+                if (!ColorsMatch(stitch_attrib.ObjectColor, m_colorlist[m_stitchlist[i].Color].Rgb))
                 {
-                  attrib2.ObjectColor = m_colorlist[m_stitchlist[i].Color].Rgb;
+                  stitch_attrib.ObjectColor = m_colorlist[m_stitchlist[i].Color].Rgb;
                 }
                 p_line.Add(GetPatternPoint(i));
                 break;
@@ -832,7 +832,7 @@ namespace Import_DST
             {
               if (1 < p_line.Count)
               {
-                doc.Objects.Add(new PolylineCurve(p_line), (StitchType.Jump==last_flags) ? attrib : attrib2);
+                doc.Objects.Add(new PolylineCurve(p_line), (StitchType.Jump==last_flags) ? jump_attrib : stitch_attrib);
                 ++objects_added;
               }
               p_line.Clear();
@@ -846,7 +846,7 @@ namespace Import_DST
           }
           if (1 < p_line.Count)
           {
-            doc.Objects.Add(new PolylineCurve(p_line), (StitchType.Jump==last_flags) ? attrib : attrib2);
+            doc.Objects.Add(new PolylineCurve(p_line), (StitchType.Jump==last_flags) ? jump_attrib : stitch_attrib);
             ++objects_added;
           }
 
