@@ -109,7 +109,7 @@ namespace Import_DST
             var form = new CommandDialog
             {
               Content = dlg,
-              Title = string.Format(LocalizeString("DST Import Options", 5)),
+              Title = LocalizeString("DST Import Options", 5),
               ShowHelpButton = true,
               Result = Result.Cancel
             };

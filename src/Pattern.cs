@@ -662,7 +662,7 @@ namespace Import_DST
 
         private System.Drawing.Color CookUpColorFromIndex(int idx)
         {
-            int r = idx % 3;
+            int r;
             var m = System.Math.DivRem(idx, 3, out r);
             if (0 < m)
             {
